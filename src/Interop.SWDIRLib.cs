@@ -3,6 +3,8 @@ namespace SWDIRLib
     using System;
     using System.Runtime.InteropServices;
     using System.Runtime.CompilerServices;
+    using System.Runtime.InteropServices.ComTypes;
+    using System.Collections;
 
     /// <summary>
     /// Dispatch-only event interface (InterfaceType 2): the control raises these by DISPID through
@@ -22,6 +24,75 @@ namespace SWDIRLib
         /// </summary>
         [DispId(-609), PreserveSig, MethodImpl(MethodImplOptions.InternalCall)]
         void ReadyStateChange([In] int newState);
+    }
+
+    [ComVisible(false), ComEventInterface(typeof(_ShockwaveEvents), typeof(_ShockwaveEvents_EventProvider))]
+    public interface _ShockwaveEvents_Event
+    {
+        event _ShockwaveEvents_ExternalEventEventHandler ExternalEvent;
+        event _ShockwaveEvents_ProgressEventHandler Progress;
+        event _ShockwaveEvents_ReadyStateChangeEventHandler ReadyStateChange;
+    }
+
+    /// <summary>
+    /// The runtime creates this for the first += on a ShockwaveCtlClass; each handler gets its own
+    /// sink, advised on the control's _ShockwaveEvents connection point.
+    /// </summary>
+    internal sealed class _ShockwaveEvents_EventProvider : _ShockwaveEvents_Event
+    {
+        private IConnectionPointContainer m_ConnectionPointContainer;
+        private IConnectionPoint m_ConnectionPoint;
+        private ArrayList m_aEventSinkHelpers = new ArrayList();
+
+        public _ShockwaveEvents_EventProvider(object pointContainer)
+        {
+            this.m_ConnectionPointContainer = (IConnectionPointContainer) pointContainer;
+        }
+
+        private void Advise(_ShockwaveEvents_SinkHelper helper)
+        {
+            if (this.m_ConnectionPoint == null)
+            {
+                Guid riid = typeof(_ShockwaveEvents).GUID;
+                this.m_ConnectionPointContainer.FindConnectionPoint(ref riid, out this.m_ConnectionPoint);
+            }
+            this.m_ConnectionPoint.Advise(helper, out helper.m_dwCookie);
+            this.m_aEventSinkHelpers.Add(helper);
+        }
+
+        /// <summary>
+        /// A delegate equals only one of its own type, so the one handler matches its own helper.
+        /// </summary>
+        private void Unadvise(Delegate value)
+        {
+            foreach (_ShockwaveEvents_SinkHelper helper in this.m_aEventSinkHelpers)
+            {
+                if (value.Equals(helper.m_ExternalEventDelegate) || value.Equals(helper.m_ProgressDelegate) || value.Equals(helper.m_ReadyStateChangeDelegate))
+                {
+                    this.m_ConnectionPoint.Unadvise(helper.m_dwCookie);
+                    this.m_aEventSinkHelpers.Remove(helper);
+                    return;
+                }
+            }
+        }
+
+        public event _ShockwaveEvents_ExternalEventEventHandler ExternalEvent
+        {
+            add { this.Advise(new _ShockwaveEvents_SinkHelper { m_ExternalEventDelegate = value }); }
+            remove { this.Unadvise(value); }
+        }
+
+        public event _ShockwaveEvents_ProgressEventHandler Progress
+        {
+            add { this.Advise(new _ShockwaveEvents_SinkHelper { m_ProgressDelegate = value }); }
+            remove { this.Unadvise(value); }
+        }
+
+        public event _ShockwaveEvents_ReadyStateChangeEventHandler ReadyStateChange
+        {
+            add { this.Advise(new _ShockwaveEvents_SinkHelper { m_ReadyStateChangeDelegate = value }); }
+            remove { this.Unadvise(value); }
+        }
     }
 
     /// <summary>
@@ -115,6 +186,11 @@ namespace SWDIRLib
         string ShockwaveVersion([In, MarshalAs(UnmanagedType.BStr)] string Component);
     }
 
+    [ComImport, CoClass(typeof(ShockwaveCtlClass)), Guid("166B1BC8-3F9C-11CF-8075-444553540000")]
+    public interface ShockwaveCtl : IShockwaveCtl, _ShockwaveEvents_Event
+    {
+    }
+
     /// <summary>
     /// ComSourceInterfaces ties this class's events to _ShockwaveEvents, which is where the sink
     /// helper gets its callbacks.
@@ -144,6 +220,9 @@ namespace SWDIRLib
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0x2e)]
         [return: MarshalAs(UnmanagedType.BStr)]
         public virtual extern string ShockwaveVersion([In, MarshalAs(UnmanagedType.BStr)] string Component);
+        public virtual extern event _ShockwaveEvents_ExternalEventEventHandler ExternalEvent;
+        public virtual extern event _ShockwaveEvents_ProgressEventHandler Progress;
+        public virtual extern event _ShockwaveEvents_ReadyStateChangeEventHandler ReadyStateChange;
     }
 
     /// <summary>
@@ -156,6 +235,11 @@ namespace SWDIRLib
         void SetInstallerMessage([MarshalAs(UnmanagedType.BStr)] string __MIDL_0011);
         [DispId(2), MethodImpl(MethodImplOptions.InternalCall)]
         void SetInstallerProgress(int __MIDL_0012);
+    }
+
+    [ComImport, CoClass(typeof(SwInstallerCtlClass)), Guid("644F7CB5-EE49-44FC-8587-FAA5EC7A2A3E")]
+    public interface SwInstallerCtl : ISwInstallerCtl
+    {
     }
 
     [ComImport, TypeLibType((short) 2), Guid("4DB2E429-B905-479A-9EFF-F7CBD9FD52DE"), ClassInterface((short) 0)]
