@@ -15,6 +15,7 @@ namespace SWDIRLib
         private readonly int m_height;
         private readonly Dictionary<int, _ShockwaveEvents> m_sinks = new Dictionary<int, _ShockwaveEvents>();
         private int m_nextCookie;
+        private int m_frame;
 
         public ShockwaveStandIn(int width, int height)
         {
@@ -23,20 +24,19 @@ namespace SWDIRLib
         }
 
         public string MovieUrl { get; private set; }
-        public int Frame { get; private set; }
         public bool Playing { get; private set; }
         public int[] CopiedStage { get; private set; }
 
         public void Play() { this.Playing = true; }
         public void Stop() { this.Playing = false; }
-        public void Rewind() { this.Frame = 1; }
-        public int GetCurrentFrame() { return this.Frame; }
-        public void GotoFrame(int FrameNumber) { this.Frame = FrameNumber; }
+        public void Rewind() { this.m_frame = 1; }
+        public int GetCurrentFrame() { return this.m_frame; }
+        public void GotoFrame(int FrameNumber) { this.m_frame = FrameNumber; }
 
         public void GotoMovie(string MovieUrl)
         {
             this.MovieUrl = MovieUrl;
-            this.Frame = 1;
+            this.m_frame = 1;
             this.Raise(sink => sink.Progress(100));
             this.Raise(sink => sink.ReadyStateChange(4));
         }
@@ -46,7 +46,7 @@ namespace SWDIRLib
             string script = LingoScript.Trim();
             if (script == "the frame")
             {
-                return this.Frame.ToString();
+                return this.m_frame.ToString();
             }
             if (script.StartsWith("externalEvent(\"") && script.EndsWith("\")"))
             {
