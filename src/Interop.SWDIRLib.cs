@@ -11,7 +11,7 @@ namespace SWDIRLib
     /// IDispatch::Invoke, so the DispId values, not method order or names, must match the control's
     /// source interface.
     /// </summary>
-    [ComImport, TypeLibType((short) 0x1000), GuidAttribute("166B1BC9-3F9C-11CF-8075-444553540000"), InterfaceType((short) 2)]
+    [ComImport, TypeLibType(TypeLibTypeFlags.FDispatchable), Guid("166B1BC9-3F9C-11CF-8075-444553540000"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface _ShockwaveEvents
     {
         [DispId(1), PreserveSig, MethodImpl(MethodImplOptions.InternalCall)]
@@ -152,7 +152,7 @@ namespace SWDIRLib
     /// Dual interface (TypeLibType 0x1040). The DispId values 0x1c through 0x2e must stay identical
     /// to those on ShockwaveCtlClass, because calls are routed by id.
     /// </summary>
-    [ComImport, TypeLibType((short) 0x1040), Guid("166B1BC8-3F9C-11CF-8075-444553540000")]
+    [ComImport, TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable), Guid("166B1BC8-3F9C-11CF-8075-444553540000")]
     public interface IShockwaveCtl
     {
         [DispId(0x1c), MethodImpl(MethodImplOptions.InternalCall)]
@@ -195,7 +195,7 @@ namespace SWDIRLib
     /// ComSourceInterfaces ties this class's events to _ShockwaveEvents, which is where the sink
     /// helper gets its callbacks.
     /// </summary>
-    [ComImport, TypeLibType((short) 2), ComSourceInterfaces(typeof(_ShockwaveEvents)), ClassInterface((short) 0), Guid("233C1507-6A77-46A4-9443-F871F945D258")]
+    [ComImport, TypeLibType(TypeLibTypeFlags.FCanCreate), ComSourceInterfaces(typeof(_ShockwaveEvents)), ClassInterface(ClassInterfaceType.None), Guid("233C1507-6A77-46A4-9443-F871F945D258")]
     public class ShockwaveCtlClass : IShockwaveCtl, ShockwaveCtl, _ShockwaveEvents_Event
     {
         [DispId(0x1c), MethodImpl(MethodImplOptions.InternalCall)]
@@ -226,9 +226,9 @@ namespace SWDIRLib
     }
 
     /// <summary>
-    /// TypeLibType 4160 is 0x1040, the same dual/dispatchable flags as IShockwaveCtl.
+    /// The same dual/dispatchable flags as IShockwaveCtl.
     /// </summary>
-    [ComImport, TypeLibType((short) 4160), Guid("644F7CB5-EE49-44FC-8587-FAA5EC7A2A3E")]
+    [ComImport, TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable), Guid("644F7CB5-EE49-44FC-8587-FAA5EC7A2A3E")]
     public interface ISwInstallerCtl
     {
         [MethodImpl(MethodImplOptions.InternalCall), DispId(1)]
@@ -242,7 +242,7 @@ namespace SWDIRLib
     {
     }
 
-    [ComImport, TypeLibType((short) 2), Guid("4DB2E429-B905-479A-9EFF-F7CBD9FD52DE"), ClassInterface((short) 0)]
+    [ComImport, TypeLibType(TypeLibTypeFlags.FCanCreate), Guid("4DB2E429-B905-479A-9EFF-F7CBD9FD52DE"), ClassInterface(ClassInterfaceType.None)]
     public class SwInstallerCtlClass : ISwInstallerCtl, SwInstallerCtl
     {
         [DispId(1), MethodImpl(MethodImplOptions.InternalCall)]
