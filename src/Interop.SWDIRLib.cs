@@ -232,9 +232,9 @@ namespace SWDIRLib
     public interface ISwInstallerCtl
     {
         [MethodImpl(MethodImplOptions.InternalCall), DispId(1)]
-        void SetInstallerMessage([MarshalAs(UnmanagedType.BStr)] string __MIDL_0011);
+        void SetInstallerMessage([MarshalAs(UnmanagedType.BStr)] string message);
         [DispId(2), MethodImpl(MethodImplOptions.InternalCall)]
-        void SetInstallerProgress(int __MIDL_0012);
+        void SetInstallerProgress(int percentComplete);
     }
 
     [ComImport, CoClass(typeof(SwInstallerCtlClass)), Guid("644F7CB5-EE49-44FC-8587-FAA5EC7A2A3E")]
@@ -246,9 +246,9 @@ namespace SWDIRLib
     public class SwInstallerCtlClass : ISwInstallerCtl, SwInstallerCtl
     {
         [DispId(1), MethodImpl(MethodImplOptions.InternalCall)]
-        public virtual extern void SetInstallerMessage([MarshalAs(UnmanagedType.BStr)] string __MIDL_0011);
+        public virtual extern void SetInstallerMessage([MarshalAs(UnmanagedType.BStr)] string message);
         [DispId(2), MethodImpl(MethodImplOptions.InternalCall)]
-        public virtual extern void SetInstallerProgress(int __MIDL_0012);
+        public virtual extern void SetInstallerProgress(int percentComplete);
     }
 
     /// <summary>

@@ -103,8 +103,8 @@ namespace SWDIRLib
         public string Message { get; private set; }
         public int Progress { get; private set; }
 
-        public void SetInstallerMessage(string __MIDL_0011) { this.Message = __MIDL_0011; }
-        public void SetInstallerProgress(int __MIDL_0012) { this.Progress = __MIDL_0012; }
+        public void SetInstallerMessage(string message) { this.Message = message; }
+        public void SetInstallerProgress(int percentComplete) { this.Progress = percentComplete; }
     }
 
     /// <summary>
