@@ -114,25 +114,25 @@ namespace SWDIRLib
         /// Each handler checks for null, so an event with no subscriber is dropped instead of
         /// throwing back into the control's event dispatch.
         /// </summary>
-        public void ReadyStateChange(int a)
+        public void ReadyStateChange(int newState)
         {
             if (this.m_ReadyStateChangeDelegate != null)
             {
-                this.m_ReadyStateChangeDelegate(a);
+                this.m_ReadyStateChangeDelegate(newState);
             }
         }
-        public void Progress(int a)
+        public void Progress(int percentComplete)
         {
             if (this.m_ProgressDelegate != null)
             {
-                this.m_ProgressDelegate(a);
+                this.m_ProgressDelegate(percentComplete);
             }
         }
-        public void ExternalEvent(string a)
+        public void ExternalEvent(string bstrEvent)
         {
             if (this.m_ExternalEventDelegate != null)
             {
-                this.m_ExternalEventDelegate(a);
+                this.m_ExternalEventDelegate(bstrEvent);
             }
         }
         /// <summary>
